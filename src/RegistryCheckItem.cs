@@ -34,7 +34,7 @@ namespace VeltaNo
             else
                 throw new Exception(String.Format("Unsupported Registry Hive ('{0}')!", registryKeyParts[0]));
 
-            FixMode = fixer == null ? FixMode.CannotFix : Hive == RegistryHive.CurrentUser ? FixMode.CurrentUser : FixMode.LocalMachine;
+            FixMode = fixer == null ? FixMode.CannotFix : Hive == RegistryHive.CurrentUser ? FixMode.UserModeFix : FixMode.AdminModeFix;
 
             ValueName = registryKeyParts.Last();
             KeyName = String.Join("\\", registryKeyParts.Skip(1).Take(registryKeyParts.Length - 2).ToArray());
