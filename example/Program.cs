@@ -44,8 +44,9 @@ namespace VeltaNo.Example
                 Console.WriteLine("Listening on {0}, process {1}", row.LocalEndPoint, row.ProcessId);
 
             string service = args[0];
-            Console.WriteLine("Service {0} exists: {1}", service, ServiceHelper.Exists(service));
-            if (ServiceHelper.Exists(service))
+            bool exists = ServiceHelper.Exists(service);
+            Console.WriteLine("Service {0} exists: {1}", service, exists);
+            if (exists)
             {
                 Console.WriteLine("Status: {0}, start mode: {1}", ServiceHelper.GetStatus(service), ServiceHelper.GetStartMode(service));
                 ServiceHelper.Restart(service);
