@@ -46,9 +46,8 @@ namespace VeltaNo
 
             var tDriveAliases = aliases ?? new[] { "drive.zenlavo.example", "127.0.0.1", "localhost" };
 
-            var resultQ = all.Where(x => tDriveAliases.Any(alias => x.remoteName.StartsWith(@"\\" + alias + "@")))
-                             .ToDictionary(x => x.localName, x => x.remoteName);
-            return resultQ;
+            return all.Where(x => tDriveAliases.Any(alias => x.remoteName.StartsWith(@"\\" + alias + "@")))
+                      .ToDictionary(x => x.localName, x => x.remoteName);
         }
     }
 }
