@@ -1,4 +1,5 @@
 using System;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
 namespace VeltaNo
@@ -6,7 +7,7 @@ namespace VeltaNo
     public static class IpHelper
     {
         [DllImport("iphlpapi.dll", SetLastError = true)]
-        public static extern uint GetExtendedTcpTable(IntPtr tcpTable, ref int tcpTableLength, bool sort, int ipVersion, TcpTableType tcpTableType, int reserved);
+        public static extern uint GetExtendedTcpTable(IntPtr tcpTable, ref int tcpTableLength, bool sort, AddressFamily ipVersion, TcpTableType tcpTableType, int reserved);
 
         public enum TcpTableType
         {

@@ -16,12 +16,12 @@ namespace VeltaNo
             IntPtr tcpTable = IntPtr.Zero;
             int tcpTableLength = 0;
 
-            if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, sorted, 2, IpHelper.TcpTableType.OwnerPidListener, 0) != 0)
+            if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, sorted, AddressFamily.InterNetwork, IpHelper.TcpTableType.OwnerPidListener, 0) != 0)
             {
                 try
                 {
                     tcpTable = Marshal.AllocHGlobal(tcpTableLength);
-                    if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, true, 2, IpHelper.TcpTableType.OwnerPidListener, 0) == 0)
+                    if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, true, AddressFamily.InterNetwork, IpHelper.TcpTableType.OwnerPidListener, 0) == 0)
                     {
                         IpHelper.TcpTable table = (IpHelper.TcpTable)Marshal.PtrToStructure(tcpTable, typeof(IpHelper.TcpTable));
 
